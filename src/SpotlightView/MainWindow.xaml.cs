@@ -589,7 +589,7 @@ namespace SpotlightView
             {
                 var f = listView.SelectedItem as ImageInfo;
                 var info = new ImageInfo(f.Original);
-                Clipboard.SetImage(info.Screen);
+                Clipboard.SetImage((System.Windows.Media.Imaging.BitmapSource)info.Screen);
             }
             catch(Exception) { }
         }

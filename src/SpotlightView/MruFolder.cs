@@ -67,6 +67,12 @@ namespace SpotlightView {
             MRUCount = count;
             MaxSpecial = special;
         }
+        /// <summary>
+        /// True for the Spotlight entry, the name that Create marks special.
+        /// </summary>
+        public static bool isSpotlight(string name) {
+            return Resources.M_Spotlight == name;
+        }
         public void SetMenu(ItemCollection list) {
             _items = list;
         }

@@ -533,7 +533,7 @@ namespace SpotlightView
         {
             // The setters take date and time values positionally; null or Transparent leaves the
             // other field unchanged in the call pairs shown.
-            Properties.Settings.Default.setFontName(dateFontBack);
+            Properties.Settings.Default.setFontName(dateFontBack, null);
             Properties.Settings.Default.setFontName(null, timeFontBack);
             Properties.Settings.Default.setFontColor(dateColorBack, Colors.Transparent);
             Properties.Settings.Default.setFontColor(Colors.Transparent, timeColorBack);
