@@ -215,6 +215,8 @@ namespace SpotlightView
         {
             if(SystemMenu == null) { return; }
             SystemMenu.PlacementTarget = this;
+            SystemMenu.Placement = PlacementMode.Custom;
+            SystemMenu.CustomPopupPlacementCallback = placePopup;
             // Restore is enabled only when maximised; Move, Size and Maximize only when not.
             // Indexes follow the XAML order, with separators counted.
             bool isMax = WindowState.Maximized == this.WindowState;

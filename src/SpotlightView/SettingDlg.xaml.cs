@@ -300,6 +300,8 @@ namespace SpotlightView
             if (SystemMenu == null) return;
 
             SystemMenu.PlacementTarget = this;
+            SystemMenu.Placement = PlacementMode.Custom;
+            SystemMenu.CustomPopupPlacementCallback = placePopup;
             SystemMenu.IsOpen = true;
         }
         #endregion
