@@ -17,11 +17,10 @@ namespace ControlLibrary
 		public FolderResult ShowDialog(Window owner)
 		{
 			using( var dlg = new System.Windows.Forms.FolderBrowserDialog() )	{
-				dlg.Description = Title ?? string.Empty;
-				dlg.SelectedPath = SelectedPath ?? string.Empty;
+				dlg.Description = Title;
+				dlg.SelectedPath = SelectedPath;
 				dlg.ShowNewFolderButton = true;
-				var handle = null == owner ? IntPtr.Zero : new WindowInteropHelper(owner).Handle;
-				var result = IntPtr.Zero == handle ? dlg.ShowDialog() : dlg.ShowDialog(new OwnerWindow(handle));
+				var result = dlg.ShowDialog(new OwnerWindow(new WindowInteropHelper(owner).Handle));
 				if( System.Windows.Forms.DialogResult.OK != result || string.IsNullOrEmpty(dlg.SelectedPath) )	{
 					return FolderResult.Cancel;
 				}

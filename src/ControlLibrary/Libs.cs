@@ -123,11 +123,11 @@ namespace ControlLibrary
 		{
 			var scale = GetPrimaryScreenScale();
 			var list = new List<Tuple<Rect, bool>>();
-			EnumDisplayMonitors( IntPtr.Zero, IntPtr.Zero, (IntPtr mon, IntPtr hdc, ref RECT rc, IntPtr data) => {
+			EnumDisplayMonitors( IntPtr.Zero, IntPtr.Zero, (IntPtr mon, IntPtr hdc, ref Win32API.RECT rc, IntPtr data) => {
 				var info = Info( mon );
 				var r = info.rcMonitor;
 				list.Add( Tuple.Create( new Rect( r.Left / scale.DpiScaleX, r.Top / scale.DpiScaleY,
-					( r.Right - r.Left ) / scale.DpiScaleX, ( r.Bottom - r.Top ) / scale.DpiScaleY ),
+					r.Width() / scale.DpiScaleX, r.Height() / scale.DpiScaleY ),
 					0 != ( info.dwFlags & MONITORINFOF_PRIMARY ) ) );
 				return true;
 			}, IntPtr.Zero );
@@ -150,7 +150,7 @@ namespace ControlLibrary
 		public static Rect GetScreen(IntPtr hwnd)
 		{
 			var r = Info( Monitor( hwnd ) ).rcMonitor;
-			return new Rect( r.Left, r.Top, r.Right - r.Left, r.Bottom - r.Top );
+			return new Rect( r.Left, r.Top, r.Width(), r.Height() );
 		}
 		public static DpiScale GetDpi(IntPtr hwnd)
 		{
@@ -190,18 +190,16 @@ namespace ControlLibrary
 		const int	LOGPIXELSX	= 88;
 		const int	LOGPIXELSY	= 90;
 
-		[StructLayout(LayoutKind.Sequential)]
-		struct RECT	{	public int Left, Top, Right, Bottom;	}
 		[StructLayout(LayoutKind.Sequential, CharSet=CharSet.Unicode)]
 		struct MONITORINFOEX	{
 			public int	cbSize;
-			public RECT	rcMonitor;
-			public RECT	rcWork;
+			public Win32API.RECT	rcMonitor;
+			public Win32API.RECT	rcWork;
 			public int	dwFlags;
 			[MarshalAs(UnmanagedType.ByValTStr, SizeConst=32)]
 			public string	szDevice;
 		}
-		delegate bool MonitorEnumProc(IntPtr hMonitor, IntPtr hdc, ref RECT rect, IntPtr data);
+		delegate bool MonitorEnumProc(IntPtr hMonitor, IntPtr hdc, ref Win32API.RECT rect, IntPtr data);
 
 		[DllImport("user32.dll")]
 		static extern bool EnumDisplayMonitors(IntPtr hdc, IntPtr clip, MonitorEnumProc proc, IntPtr data);

@@ -15,9 +15,6 @@ namespace ControlLibrary
 		/// <summary>owner を親にしたメッセージボックスを表示し、押されたボタンを返す。</summary>
 		public static MessageBoxResult Show(Window owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon)
 		{
-			if( null == owner )	{
-				return MessageBox.Show(text, caption, button, icon);
-			}
 			return MessageBox.Show(owner, text, caption, button, icon);
 		}
 

@@ -132,13 +132,9 @@ namespace ControlLibrary
 		/// <summary>プレビューを描かせる子ウィンドウ ("static" クラス)。</summary>
 		sealed class PreviewHost : HwndHost
 		{
-			const int WS_CHILD = 0x40000000;
-			const int WS_VISIBLE = 0x10000000;
-			const int WS_CLIPCHILDREN = 0x02000000;
-
 			protected override HandleRef BuildWindowCore(HandleRef hwndParent)
 			{
-				var hwnd = CreateWindowEx(0, "static", string.Empty, WS_CHILD | WS_VISIBLE | WS_CLIPCHILDREN,
+				var hwnd = CreateWindowEx(0, "static", string.Empty, (int)(Win32API.WindowStyles.WS_CHILD | Win32API.WindowStyles.WS_VISIBLE | Win32API.WindowStyles.WS_CLIPCHILDREN),
 					0, 0, 1, 1, hwndParent.Handle, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
 				if( IntPtr.Zero == hwnd )	{
 					throw new System.ComponentModel.Win32Exception(Marshal.GetLastWin32Error());
