@@ -74,11 +74,7 @@ namespace ControlLibrary
 		/// </summary>
 		public void Show3(nint owner, object second)
 		{
-			if( IntPtr.Zero == owner )	{
-				WindowStartupLocation = WindowStartupLocation.CenterScreen;
-			}	else	{
-				new WindowInteropHelper(this).Owner = owner;
-			}
+			new WindowInteropHelper(this).Owner = owner;
 			ShowDialog();
 		}
 
