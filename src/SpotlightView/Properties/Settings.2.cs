@@ -28,7 +28,7 @@ namespace SpotlightView.Properties
         private Color _dateColor = Colors.White;
 
         private const string _strFileName = "Spotlight.xml";
-        private CultureInfo? _cultureInf;
+        private CultureInfo? _cultureInf = CultureInfo.CurrentCulture;
         /// <summary>
         /// Single shared instance that is read and written through Default.
         /// </summary>
@@ -61,8 +61,7 @@ namespace SpotlightView.Properties
         }
 
         /// <summary>
-        /// _cultureInf stays null until a valid code is assigned, and the getter dereferences it.
-        /// SaveSetting reads this getter, and its catch hides the resulting failure.
+        /// _cultureInf holds the current culture until a valid code is assigned.
         /// </summary>
         public int LangCode
         {
@@ -90,14 +89,14 @@ namespace SpotlightView.Properties
         public bool TileDisp { get; set; } = true;
 
         /// <summary>
-        /// First throws if the stored name is not in App.FontList, so _dateFont must hold a name
-        /// taken from that list.
+        /// A stored name not in App.FontList, e.g. an uninstalled font, gives the system's message
+        /// font.
         /// </summary>
         public FontFamily DateFont
         {
             get
             {
-                return App.FontList.First(x => _dateFont == x.Source);
+                return App.FontList.FirstOrDefault(x => _dateFont == x.Source) ?? System.Windows.SystemFonts.MessageFontFamily;
             }
         }
 
@@ -105,7 +104,7 @@ namespace SpotlightView.Properties
         {
             get
             {
-                return App.FontList.First(x => _timeFont == x.Source);
+                return App.FontList.FirstOrDefault(x => _timeFont == x.Source) ?? System.Windows.SystemFonts.MessageFontFamily;
             }
         }
 
@@ -236,10 +235,12 @@ namespace SpotlightView.Properties
 
             string xmlFile = System.IO.Path.Combine(App.WorkPath, _strFileName);
 
-            // Any write failure is ignored, and the file may be left incomplete.
+            // Any write failure is ignored; the document is built in memory and written to the
+            // file only when complete, so a failure leaves the previous file as it was.
             try
             {
-                using (XmlWriter writer = XmlWriter.Create(xmlFile, settings))
+                MemoryStream stream = new MemoryStream();
+                using (XmlWriter writer = XmlWriter.Create(stream, settings))
                 {
                     writer.WriteStartElement("Settings");
 
@@ -277,6 +278,7 @@ namespace SpotlightView.Properties
 
                     writer.WriteEndElement();
                 }
+                File.WriteAllBytes(xmlFile, stream.ToArray());
             }
             catch
             {
@@ -424,7 +426,7 @@ namespace SpotlightView.Properties
                             break;
 
                         case "ScreenParam":
-                            if (XmlNodeType.EndElement == reader.NodeType)
+                            if (XmlNodeType.EndElement == reader.NodeType || reader.IsEmptyElement)
                             {
                                 break;
                             }
@@ -432,7 +434,7 @@ namespace SpotlightView.Properties
                             break;
 
                         case "FolderParam":
-                            if (XmlNodeType.EndElement == reader.NodeType)
+                            if (XmlNodeType.EndElement == reader.NodeType || reader.IsEmptyElement)
                             {
                                 break;
                             }

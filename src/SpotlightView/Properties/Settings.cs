@@ -52,9 +52,9 @@ namespace SpotlightView.Properties {
         public bool TileDisp { get; set; } = true;
 
         /// <summary>
-        /// Null until LangCode is assigned; LangInfo returns it as is.
+        /// The current culture until LangCode is assigned; LangInfo returns it as is.
         /// </summary>
-        private CultureInfo _cultureInf;
+        private CultureInfo _cultureInf = CultureInfo.CurrentCulture;
         public CultureInfo LangInfo {
             get { return _cultureInf; }
         }
@@ -85,13 +85,12 @@ namespace SpotlightView.Properties {
         public List<string> Screen { get; set; } = new();
 
         public FontFamily DateFont {
-            // The stored name must equal the Source of an entry in App.FontList, because First
-            // throws InvalidOperationException when nothing matches; a name read from the file is
-            // not checked against that list before this getter runs.
-            get { return App.FontList.First(x => _dateFont == x.Source); }
+            // A stored name that is not the Source of an entry in App.FontList, e.g. a font
+            // uninstalled since it was chosen, gives the system's message font instead.
+            get { return App.FontList.FirstOrDefault(x => _dateFont == x.Source) ?? System.Windows.SystemFonts.MessageFontFamily; }
         }
         public FontFamily TimeFont {
-            get { return App.FontList.First(x => _timeFont == x.Source); }
+            get { return App.FontList.FirstOrDefault(x => _timeFont == x.Source) ?? System.Windows.SystemFonts.MessageFontFamily; }
         }
         public Brush DateBrush {
             // A new brush is built on every read, so a caller holding one keeps the colour it had
@@ -170,11 +169,12 @@ namespace SpotlightView.Properties {
 
             string strFilePath = Path.Combine(App.WorkPath, _strFileName);
 
-            // The using declaration disposes the writer at the end of the try block, which
-            // completes the document; any exception from creating or writing the file is
-            // swallowed, so a failed save is silent.
+            // The document is built in memory and written to the file only once it is complete,
+            // so a failure leaves the previous file as it was; any exception is swallowed, so a
+            // failed save is silent.
             try {
-                using XmlWriter writer = XmlWriter.Create(strFilePath, settings);
+                using MemoryStream stream = new();
+                using XmlWriter writer = XmlWriter.Create(stream, settings);
                 writer.WriteStartElement("Settings");
                 // Records the running program's version, which the next LoadSetting compares
                 // against 17.
@@ -198,6 +198,8 @@ namespace SpotlightView.Properties {
                 WriteXmlScreen(writer);
                 WriteXmlFolder(writer);
                 writer.WriteEndElement();
+                writer.Flush();
+                File.WriteAllBytes(strFilePath, stream.ToArray());
             } catch { }
         }
 
@@ -337,14 +339,15 @@ namespace SpotlightView.Properties {
                         _timeColor = Libs.CheckValue(reader.ReadString(), _timeColor);
                         break;
                     // The nested lists are read by their own loops, which return on the matching
-                    // end tag so this loop continues with the next sibling.
+                    // end tag so this loop continues with the next sibling; an empty list is
+                    // written self-closing and has no end tag, so it is not entered.
                     case "ScreenParam":
-                        if (reader.NodeType != XmlNodeType.EndElement) {
+                        if (!reader.IsEmptyElement) {
                             ReadXmlScreen(reader);
                         }
                         break;
                     case "FolderParam":
-                        if (reader.NodeType != XmlNodeType.EndElement) {
+                        if (!reader.IsEmptyElement) {
                             ReadXmlFolder(reader);
                         }
                         break;
