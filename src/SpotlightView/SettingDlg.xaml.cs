@@ -157,7 +157,8 @@ namespace SpotlightView
             // final list.
             cmbLang.ItemsSource = _vLangList;
 
-            // First throws if the saved font name is not in FontList.
+            // First throws if the name is not in FontList; the names come from Settings.DateFont
+            // and TimeFont, which give the system's message font for a name not in the list.
             lblDate.FontFamily = (FontList.First(x => dateFontBack == x.Source));
             lblTime.FontFamily = (FontList.First(x => timeFontBack == x.Source));
             lblDate.Foreground = new SolidColorBrush(dateColorBack);
@@ -203,7 +204,7 @@ namespace SpotlightView
                 }
 
                 // The stream can be closed right after EndInit because OnLoad caches the pixels.
-                FileStream reader = File.OpenRead(file);
+                using FileStream reader = File.OpenRead(file);
                 BitmapImage image = new BitmapImage();
                 image.BeginInit();
                 image.CacheOption = BitmapCacheOption.OnLoad;
@@ -427,6 +428,10 @@ namespace SpotlightView
                     _beforeName = name;
                     Brush screen = SetBackground("");
                     Screen.Background = (screen == null ? Brushes.Black : screen);
+                    // As on load: with no stored image for this monitor, OK clears its entries
+                    // and copies nothing from the previous monitor.
+                    _delScreen = (screen == null);
+                    if (_delScreen) _screenFile = string.Empty;
                 }
             }
 
