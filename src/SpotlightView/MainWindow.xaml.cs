@@ -83,8 +83,8 @@ namespace SpotlightView
             if(!Win32API.SetWindowPosition(Settings.Default.MainWindow, this))
             {
                 var rc = SystemParameters.WorkArea;
-                Left = (int)((rc.Width - this.ActualWidth) / 2);
-                Top = (int)((rc.Height - this.ActualHeight) / 2);
+                Left = (int)((rc.Width - this.Width) / 2);
+                Top = (int)((rc.Height - this.Height) / 2);
             }
             base.OnSourceInitialized(e);
         }
@@ -184,7 +184,7 @@ namespace SpotlightView
                     prs.EnableRaisingEvents = true;
                     prs.Start();
                     // EnableRaisingEvents is set before Start so Exited fires; if Start throws,
-                    // the catch swallows it and _preview stays true.
+                    // the catch clears _preview.
                     return;
                 }
                 else
@@ -196,7 +196,7 @@ namespace SpotlightView
                     Exited(null, EventArgs.Empty);
                 }
             }
-            catch { }
+            catch { _preview = false; }
         }
         private void Version_Click(object sender, RoutedEventArgs e)
         {
@@ -716,7 +716,10 @@ namespace SpotlightView
                     Process.Start(path);
                 }
             }
-            catch(Exception) { }
+            catch(Exception ex)
+            {
+                MsgBox.Show(this, ex.Message, Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+            }
         }
         private void listView_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {

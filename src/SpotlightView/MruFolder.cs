@@ -183,9 +183,11 @@ namespace SpotlightView {
                 });
                 if (mru.special == false) {
                     // Existence is checked again on every rebuild, so a folder removed after
-                    // Create is still caught here.
+                    // Create is still caught here, and one that is back loses its tip.
                     if(!Directory.Exists(mru.folder)) {
                         mru.tip = Resources.E_NotFound;
+                    } else {
+                        mru.tip = null;
                     }
                     if (mru.tip is string) {
                         label.Foreground = Brushes.Red;

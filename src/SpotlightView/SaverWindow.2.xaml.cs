@@ -83,7 +83,7 @@ namespace SpotlightView
                 // black background.
                 if (!File.Exists(bg))
                     throw new ApplicationException("file not found!!");
-                var reader = File.OpenRead(bg);
+                using var reader = File.OpenRead(bg);
                 var bmap = new BitmapImage();
                 bmap.BeginInit();
                 // OnLoad reads the whole image before EndInit, so the stream can be closed right

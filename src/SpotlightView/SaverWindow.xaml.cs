@@ -83,7 +83,7 @@ namespace SpotlightView {
                 if (!File.Exists(file)) {
                     throw new ApplicationException("file not found!!");
                 }
-                var stm = File.OpenRead(file);
+                using var stm = File.OpenRead(file);
                 var bmp = new BitmapImage();
 
                 bmp.BeginInit();

@@ -161,9 +161,11 @@ namespace SpotlightView
                 if (!spot)
                 {
                     // Checked again at build time, since a folder may vanish after the entry was
-                    // created.
+                    // created or come back since.
                     if (!System.IO.Directory.Exists(mru.file))
                         mru.tip = new ToolTip() { Content = Properties.Resources.E_NotFound };
+                    else
+                        mru.tip = null;
                     item.ToolTip = mru.tip;
                     if (mru.tip?.Content is string)
                         val.Foreground = Brushes.Red;
