@@ -117,8 +117,10 @@ namespace ControlLibrary
 									encoder = new TiffBitmapEncoder();	break;
 					default:	return false;
 				}
+				// The frame is added before the file is opened, so an image that is not a
+				// BitmapSource leaves an existing file untouched.
+				encoder.Frames.Add( BitmapFrame.Create( (BitmapSource)image ) );
 				using( var fileStream = new FileStream( file, FileMode.Create ) )	{
-					encoder.Frames.Add( BitmapFrame.Create( (BitmapSource)image ) );
 					encoder.Save( fileStream );
 				}
 				return true;
