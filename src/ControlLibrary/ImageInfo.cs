@@ -21,12 +21,12 @@ namespace ControlLibrary
 		/// </summary>
 		public string	Tip	{get	{
 			try{
-				FileInfo result = new( Original );
+				FileInfo info = new( Original );
 
 				string dpath = Path.GetDirectoryName( Original );
 				string fname = Path.GetFileName( Original );
-				return Spotlight ? string.Format( "size:{0}x{1}\n{2}.", Width, Height, ToFileSizeApi( result.Length ) )
-								: dpath + "\n" + fname + "\n" + ToFileSizeApi( result.Length ) + ".";
+				return Spotlight ? string.Format( "size:{0}x{1}\n{2}.", Width, Height, ToFileSizeApi( info.Length ) )
+								: dpath + "\n" + fname + "\n" + ToFileSizeApi( info.Length ) + ".";
 			}	catch	{	}
 			return string.Format( "size:{0}x{1}", Width, Height );
 		}	}

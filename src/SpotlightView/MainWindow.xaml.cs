@@ -75,7 +75,7 @@ namespace SpotlightView
 
             _isDark = _Theme.DarkMode;
 
-            await Convert(SearchFolder);
+            await LoadFolder(SearchFolder);
         }
         protected override void OnSourceInitialized(EventArgs e)
         {
@@ -145,14 +145,14 @@ namespace SpotlightView
             else
                 dlg.SelectedPath = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
             if(dlg.ShowDialog(this) != FolderResult.OK) { return; }
-            await Convert(dlg.SelectedPath);
+            await LoadFolder(dlg.SelectedPath);
         }
         private async void Folder_Click(object sender, RoutedEventArgs e)
         {
             if(isSearching) { return; }
 
             if(!(sender is string path)) { return; }
-            await Convert(path);
+            await LoadFolder(path);
         }
         private void Config_Click(object sender, RoutedEventArgs e)
         {
@@ -332,7 +332,7 @@ namespace SpotlightView
         //
         //  Search Folder
         //
-        async Task Convert(string folder)
+        async Task LoadFolder(string folder)
         {
             isSearching = true;
             var option = SearchOption.TopDirectoryOnly;

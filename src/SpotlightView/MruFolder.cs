@@ -117,19 +117,19 @@ namespace SpotlightView {
                 }
                 _list.Insert(0, mru);
             }
-            var size1 = (MRUCount);
-            var size2 = (_list.Count);
+            var max = MRUCount;
+            var cnt = _list.Count;
             // Each pass looks at the first entry past the cap. If that entry is special, the entry
             // just before it is removed so the special one moves into the last kept slot. Example
             // with cap 3 and [A,B,C,S,D]: the first pass removes C, giving [A,B,S,D]; the second
             // removes D, giving [A,B,S].
-            if (size1 < size2) {
-                for (int i = 0; i < size2 - size1; ++i) {
-                    if (_list[size1].special) {
-                        _list.RemoveAt(size1 - 1);
+            if (max < cnt) {
+                for (int i = 0; i < cnt - max; ++i) {
+                    if (_list[max].special) {
+                        _list.RemoveAt(max - 1);
                     }
                     else {
-                        _list.RemoveAt(size1);
+                        _list.RemoveAt(max);
                     }
                 }
             }

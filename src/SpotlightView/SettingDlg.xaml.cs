@@ -30,7 +30,7 @@ namespace SpotlightView
         private ContextMenu SystemMenu { get { return this.Resources["systemMenu"] as ContextMenu; } }
 
         private DispatcherTimer _drawTimer = new DispatcherTimer();
-        private CultureInfo _cultureInf = Properties.Settings.Default.LangInfo;
+        private CultureInfo _cultureInfo = Properties.Settings.Default.LangInfo;
         private bool _yearDisp = Properties.Settings.Default.YearDisp;
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace SpotlightView
         void drawTimer_Tick(object sender, EventArgs e)
         {
             DateTime now = DateTime.Now;
-            Properties.Settings.Default.DateText = App.DisplayDate(now, _cultureInf, _yearDisp);
+            Properties.Settings.Default.DateText = App.DisplayDate(now, _cultureInfo, _yearDisp);
             Properties.Settings.Default.TimeText = (now.ToString("H:mm"));
         }
 
@@ -223,7 +223,7 @@ namespace SpotlightView
                 bmp.Transform = new ScaleTransform(scaleX, scaleY);
                 bmp.EndInit();
 
-                ImageBrush sta = new ImageBrush(bmp);
+                ImageBrush brush = new ImageBrush(bmp);
                 // Images narrower than the monitor are either tiled, with one tile matching the
                 // image's share of the screen (e.g. 960 on 1920 gives 0.5), or centred and
                 // uniformly stretched.
@@ -233,25 +233,25 @@ namespace SpotlightView
                     {
                         scaleX = image.Width / rect.Width;
                         scaleY = image.Height / rect.Height;
-                        sta.TileMode = TileMode.Tile;
-                        sta.Viewport = new Rect(0, 0, scaleX, scaleY);
+                        brush.TileMode = TileMode.Tile;
+                        brush.Viewport = new Rect(0, 0, scaleX, scaleY);
                     }
                     else
                     {
-                        sta.AlignmentX = AlignmentX.Center;
-                        sta.AlignmentY = AlignmentY.Center;
-                        sta.Stretch = Stretch.Uniform;
+                        brush.AlignmentX = AlignmentX.Center;
+                        brush.AlignmentY = AlignmentY.Center;
+                        brush.Stretch = Stretch.Uniform;
                         _screenFile = file;
-                        return sta;
+                        return brush;
                     }
                 }
                 // Images at least as wide as the monitor are drawn from the top-left corner
                 // without stretching.
-                sta.AlignmentX = AlignmentX.Left;
-                sta.AlignmentY = AlignmentY.Top;
-                sta.Stretch = Stretch.None;
+                brush.AlignmentX = AlignmentX.Left;
+                brush.AlignmentY = AlignmentY.Top;
+                brush.Stretch = Stretch.None;
                 _screenFile = file;
-                return sta;
+                return brush;
             }
             catch
             {
@@ -523,17 +523,17 @@ namespace SpotlightView
         {
             LangData lang = cmbLang.SelectedItem as LangData;
             if (lang == null) return;
-            _cultureInf = new CultureInfo(lang.LangCode);
-            lblDate.Content = App.DisplayDate(DateTime.Now, _cultureInf, _yearDisp);
+            _cultureInfo = new CultureInfo(lang.LangCode);
+            lblDate.Content = App.DisplayDate(DateTime.Now, _cultureInfo, _yearDisp);
         }
 
         private void CheckBox_Click(object sender, RoutedEventArgs e)
         {
-            CheckBox cmb = sender as CheckBox;
-            if (cmb == null) return;
+            CheckBox chk = sender as CheckBox;
+            if (chk == null) return;
 
-            _yearDisp = cmb.IsChecked == true;
-            lblDate.Content = App.DisplayDate(DateTime.Now, _cultureInf, _yearDisp);
+            _yearDisp = chk.IsChecked == true;
+            lblDate.Content = App.DisplayDate(DateTime.Now, _cultureInfo, _yearDisp);
         }
 
         private void OkBtn_Click(object sender, RoutedEventArgs e)
@@ -544,7 +544,7 @@ namespace SpotlightView
             Properties.Settings.Default.setFontName(null, timeFontBack);
             Properties.Settings.Default.setFontColor(dateColorBack, Colors.Transparent);
             Properties.Settings.Default.setFontColor(Colors.Transparent, timeColorBack);
-            Properties.Settings.Default.LangCode = _cultureInf.LCID;
+            Properties.Settings.Default.LangCode = _cultureInfo.LCID;
             Properties.Settings.Default.YearDisp = _yearDisp;
             // Uses the just-saved LangInfo, so the shown date matches what was stored.
             Properties.Settings.Default.DateText = App.DisplayDate(DateTime.Now, Properties.Settings.Default.LangInfo, Properties.Settings.Default.YearDisp);

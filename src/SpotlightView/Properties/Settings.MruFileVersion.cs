@@ -28,7 +28,7 @@ namespace SpotlightView.Properties
         private Color _dateColor = Colors.White;
 
         private const string _strFileName = "Spotlight.xml";
-        private CultureInfo? _cultureInf = CultureInfo.CurrentCulture;
+        private CultureInfo? _cultureInfo = CultureInfo.CurrentCulture;
         /// <summary>
         /// Single shared instance that is read and written through Default.
         /// </summary>
@@ -56,25 +56,25 @@ namespace SpotlightView.Properties
         {
             get
             {
-                return _cultureInf;
+                return _cultureInfo;
             }
         }
 
         /// <summary>
-        /// _cultureInf holds the current culture until a valid code is assigned.
+        /// _cultureInfo holds the current culture until a valid code is assigned.
         /// </summary>
         public int LangCode
         {
             get
             {
-                return _cultureInf.LCID;
+                return _cultureInfo.LCID;
             }
             set
             {
                 // An invalid code throws here. It is swallowed, and the previous culture is kept.
                 try
                 {
-                    _cultureInf = new CultureInfo(value);
+                    _cultureInfo = new CultureInfo(value);
 
                 }
                 catch

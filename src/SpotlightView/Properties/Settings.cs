@@ -54,17 +54,17 @@ namespace SpotlightView.Properties {
         /// <summary>
         /// The current culture until LangCode is assigned; LangInfo returns it as is.
         /// </summary>
-        private CultureInfo _cultureInf = CultureInfo.CurrentCulture;
+        private CultureInfo _cultureInfo = CultureInfo.CurrentCulture;
         public CultureInfo LangInfo {
-            get { return _cultureInf; }
+            get { return _cultureInfo; }
         }
 
         public int LangCode {
-            get { return _cultureInf.LCID; }
+            get { return _cultureInfo.LCID; }
             set {
                 // A number that CultureInfo rejects throws and is ignored here, so the previous
                 // culture stays in place.
-                try { _cultureInf = new CultureInfo(value); } catch { }
+                try { _cultureInfo = new CultureInfo(value); } catch { }
             }
         }
 
@@ -261,8 +261,8 @@ namespace SpotlightView.Properties {
                 // 17: every .jpg directly in App.WorkPath is deleted and the saved main window
                 // layout is cleared; a file that cannot be deleted is skipped so the rest still
                 // go.
-                DirectoryInfo currentoryInfo = new(App.WorkPath);
-                foreach (FileInfo fileinfo in currentoryInfo.EnumerateFiles("*.jpg")) {
+                DirectoryInfo dirInfo = new(App.WorkPath);
+                foreach (FileInfo fileinfo in dirInfo.EnumerateFiles("*.jpg")) {
                     try {
                         File.Delete(fileinfo.FullName);
                     } catch { }
