@@ -8,7 +8,7 @@ namespace ControlLibrary
 		/// <summary>
 		/// Draws the metafile onto a bitmap scaled by rate. Sizes truncate: 301 × 0.5 gives 150.
 		/// </summary>
-		public static ImageSource Convert(string path, double rate = 1.0f)
+		public static ImageSource Convert(string path, double rate = 1.0)
 		{
 			using( var mf = System.Drawing.Image.FromFile( path ) )
 			using( var img = new System.Drawing.Bitmap( (int)(mf.Size.Width*rate), (int)(mf.Size.Height*rate) ) )

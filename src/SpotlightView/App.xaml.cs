@@ -74,11 +74,11 @@ namespace SpotlightView
 				if(reg.Match(str).Success)	{
 					if( ! int.TryParse( reg.Match(str).Result("${s}"), out int val ) )
 						return false;
-					option = (nint)val;
+					option = val;
 					if( StartType.Preview == _optionSwitch )	{
 						// For preview, a handle of 65552 is replaced by the desktop window and
 						// wallpaper mode is set.
-						if( 65552 == (int)option )	{
+						if( 65552 == option )	{
 							option = Win32API.GetDesktopWindow();
 							isWallpaper = true;
 						}
@@ -365,8 +365,7 @@ namespace SpotlightView
 			if( null == p )	{
 				return;
 			}
-			const uint WM_CLOSE = (uint)Win32API.WindowMessages.WM_CLOSE;
-			Win32API.SendMessage(p.MainWindowHandle, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
+			Win32API.SendMessage(p.MainWindowHandle, (uint)Win32API.WindowMessages.WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
 		}
 
 		private void screensaver_LostFocus(object sender, RoutedEventArgs e)

@@ -97,7 +97,7 @@ namespace SpotlightView
                 // Removes the temp copies made for opening, dragging and wallpaper; files still in
                 // use are skipped silently. This runs only when App.isWinMode is set, as does
                 // saving the settings.
-                foreach(FileInfo f in dir.EnumerateFiles("SpotlightTemp*.*"))
+                foreach(FileInfo f in dir.EnumerateFiles(TempName + "*.*"))
                 {
                     try { File.Delete(f.FullName); }
                     catch { }
@@ -367,7 +367,6 @@ namespace SpotlightView
             Loading.LoadingText = string.Empty;
             var dispatcher = System.Windows.Application.Current.Dispatcher;
 
-            var stw = Stopwatch.StartNew();
             var clt = new CancellationTokenSource();
             // Starts with a count of one and is not signalled until the worker is running; the
             // worker's Wait therefore blocks until the Signal after Task.Run, and the Stop handler
@@ -499,7 +498,6 @@ namespace SpotlightView
             btnClose.Click -= handler;
             btnClose.Content = Properties.Resources.B_CLOSE;
             btnClose.Click += CloseBtn_Click;
-            stw.Stop();
             isSearching = false;
         }
         //
@@ -809,7 +807,7 @@ namespace SpotlightView
             catch(Exception ex)
             {
                 msg = string.Format(Properties.Resources.E_COPY, folder);
-                msg += $"\nSpotlightTemp\n{ex.Message}";
+                msg += $"\n{TempName}\n{ex.Message}";
                 MsgBox.Show(this, msg, "Wallpaper", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
             this.listView.Focus();

@@ -63,8 +63,8 @@ namespace SpotlightView
             double w = App.isPreview ? this.Width : scr.Width;
             // Sizes scale against a 1920-wide screen. For example, 3840 wide gives a date of 60
             // and a time of 240.
-            Settings.Default.DateSize = (int)((double)w / 1920 * 30);
-            Settings.Default.TimeSize = (int)((double)w / 1920 * 120);
+            Settings.Default.DateSize = (int)(w / 1920 * 30);
+            Settings.Default.TimeSize = (int)(w / 1920 * 120);
         }
         /// <summary> 壁紙の設定処理
         /// </summary>

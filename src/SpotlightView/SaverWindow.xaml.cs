@@ -2,9 +2,9 @@
  * Shows a screen-saver window whose background is the picture set for the monitor the window is
  * on, scaled for that monitor's DPI, and either tiled or centred when it is narrower than the
  * screen. Once a second a timer writes the date and time text into Settings, and the font sizes
- * there scale with screen width. The Loaded handler records the primary-screen DPI before
- * UpdateScreen, because GetBackground depends on it. Key presses end the application unless the
- * window is showing a preview that is not wallpaper.
+ * there scale with screen width. The Loaded handler records the primary-screen DPI in SystemDpi
+ * before UpdateScreen. Key presses end the application unless the window is showing a preview that
+ * is not wallpaper.
  */
 using ControlLibrary;
 using System;
@@ -95,7 +95,6 @@ namespace SpotlightView {
                 stm.Close();
 
                 var scale = Libs.GetDpi(hwnd);
-                var relative = scale.DpiScaleX / SystemDpi;
 
                 var rect = Libs.GetScreen(hwnd);
                 var orgW = this.Width / rect.Width;

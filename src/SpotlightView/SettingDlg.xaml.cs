@@ -90,7 +90,7 @@ namespace SpotlightView
                 // Preview width is fixed at 368; the height follows the monitor's aspect ratio,
                 // e.g. 1920x1080 gives ceil(0.5625*368) = 207, the design-time height.
                 double height = Math.Ceiling((rect.Height / rect.Width) * 368);
-                Screen.Height = (int)height;
+                Screen.Height = height;
 
                 // The window grows or shrinks by the same amount as the preview, so a 1920x1200
                 // monitor (height 230) makes the window 396+23 = 419.
